@@ -8,10 +8,6 @@ namespace LiveUpdate.LiveUpdater
 	/// </summary>
 	abstract class Uploader : Processor
 	{
-		#region Constants
-		private const string TEMP_DIRECTORY_NAME = "temp";
-		#endregion
-
 		#region Properties
 
 		/// <summary>
@@ -118,51 +114,6 @@ namespace LiveUpdate.LiveUpdater
 			Success = true;
 
 			return Success;         
-		}
-
-		protected void PrepareTempDirectory()
-		{
-			string tempDirectory = GetTempDirectoryName();
-
-			//sprawdza, czy katalog istnieje
-			if (!System.IO.Directory.Exists(tempDirectory))
-			{
-				//tworzy katalog tymczasowy na pliki
-				System.IO.Directory.CreateDirectory(tempDirectory);
-			}
-		}
-
-		protected void CleanTempDirectory()
-		{
-			string tempDirectory = GetTempDirectoryName();
-			if (System.IO.Directory.Exists(tempDirectory))
-			{
-				// The delete is recursive, so every file downloaded into the temp folder is
-				// removed along with the folder.
-				System.IO.Directory.Delete(tempDirectory, true);
-			}
-		}
-
-		protected string GetTempDirectoryName()
-		{
-			// The folder sits next to the executable, so the process needs write access to the
-			// application directory.
-			return System.Windows.Forms.Application.StartupPath + @"\" + TEMP_DIRECTORY_NAME;
-		}
-
-		protected string GetSourceFileName(VersionItem versionItem)
-		{
-			string sourceFileName = GetTempDirectoryName() + @"\" + versionItem.FileName;
-			// The trailing separator is normalised so that a sibling such as "tempX" does not pass
-			// the prefix test.
-			string tempDirectory = System.IO.Path.GetFullPath(GetTempDirectoryName()).TrimEnd('\\') + @"\";
-			// A file name containing ".." or a rooted path resolves outside the temp folder and is
-			// rejected here, before any read or write.
-			if (!System.IO.Path.GetFullPath(sourceFileName).StartsWith(tempDirectory, System.StringComparison.OrdinalIgnoreCase))
-			{
-				throw new System.IO.IOException("File name points outside the temporary directory: " + versionItem.FileName);
-			}
-			return sourceFileName;
 		}
 
 		/// <summary>

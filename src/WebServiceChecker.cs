@@ -35,19 +35,21 @@ namespace LiveUpdate.LiveUpdater
 
 		#region Private data
 		LiveUpdate.Model.AvailabilityInformation availabilityInformation;
+		string availabilityKeycode;
 		#endregion
 
 		#region Methods
 		public override Model.AvailabilityInformation GetAvailabilityInformation(string keycode)
 		{
-			// The first successful result is cached for the lifetime of this checker, so later
-			// calls return it even for a different keycode.
-			if (availabilityInformation != null)
+			// The last successful result is cached for the lifetime of this checker, and later
+			// calls for the same keycode return it.
+			if (availabilityInformation != null && availabilityKeycode == keycode)
 				return availabilityInformation;
 
 			try
 			{
 				availabilityInformation = GetAvailabilityInformation(Service.GetAvailabilityInformation(keycode));
+				availabilityKeycode = keycode;
 				return availabilityInformation;
 			}
 			catch (SoapException)

@@ -1,0 +1,8 @@
+namespace LiveUpdate.DataAccessLayer
+{
+	public enum ServerType
+	{
+		Local,
+		Remote
+	}
+}
