@@ -54,7 +54,7 @@ namespace LiveUpdate.Stubs
 		static void Main(string[] args)
 		{
 			Start(args[0], args[1]);
-			System.Threading.Thread.Sleep(-1);
+			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
 		}
 	}
 }
